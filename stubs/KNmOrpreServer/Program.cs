@@ -12,7 +12,7 @@ namespace KNmOrpreServer
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class KNmOrpreService : IKNmOrpreWCF
     {
-        // Shared by all sessions; every access holds the lock on Providers.
+        // Shared by all sessions; each collection is locked while it is used.
         static readonly Dictionary<string, List<string>> Providers = new Dictionary<string, List<string>>();
         static readonly HashSet<string> HtmlPrograms = new HashSet<string>();
         static readonly List<string> SqlLog = new List<string>();
@@ -47,6 +47,12 @@ namespace KNmOrpreServer
             return records;
         }
 
+        // The first item as text, or "" when there is none.
+        static string First(object[] data)
+        {
+            return data == null || data.Length == 0 ? "" : Convert.ToString(data[0]);
+        }
+
         static string Lines(IEnumerable<string> records)
         {
             return string.Join("\n", records);
@@ -54,13 +60,13 @@ namespace KNmOrpreServer
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            if (pDataIN == null || pDataIN.Length == 0 || string.IsNullOrEmpty(Convert.ToString(pDataIN[0])))
+            if (First(pDataIN) == "")
             {
                 pDataOUT = new object[0];
                 pStError = "No program was given to log in";
                 return 1;
             }
-            program = Convert.ToString(pDataIN[0]);
+            program = First(pDataIN);
             pDataOUT = new object[] { DateTime.Now, program };
             pStError = "";
             return 0;
@@ -170,7 +176,7 @@ namespace KNmOrpreServer
 
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            string statement = pDataIN == null || pDataIN.Length == 0 ? "" : Convert.ToString(pDataIN[0]);
+            string statement = First(pDataIN);
             if (statement == "")
             {
                 pDataOUT = new object[0];
