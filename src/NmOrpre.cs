@@ -490,18 +490,17 @@ namespace KNmOrpreBD
             }
             catch (CommunicationException exp)
             {
-                // Connection loss and timeout do not throw here. The method returns 0 with the
-                // exception message in p_txtError and 0 in p_data_out, so the caller sees the same
-                // result code as success.
+                // Connection loss and timeout do not throw here. The method returns 1, the error
+                // code, with the exception message in p_txtError and 0 in p_data_out.
                 p_data_out = 0;
                 p_txtError = exp.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException exp)
             {
                 p_data_out = 0;
                 p_txtError = exp.Message;
-                return 0;
+                return 1;
             }
             catch (Exception exp)
             {

@@ -213,7 +213,7 @@ public class KNmOrpreTests : IDisposable
         Assert.Equal(0, sql.EjecutarSQL(new object[] { "delete t" }, out dataOut, out error));
         Assert.EndsWith(Inactivity, Assert.Throws<COMException>(() => date.BuscarFechaServidor()).Message);
         Assert.EndsWith(Inactivity, Assert.Throws<COMException>(() => generic.Generic(new object[] { "Lost" }, out dataOut)).Message);
-        Assert.Equal(0, login.ProgramLogin(new object[] { "PRG01", 1 }, out dataOut, out error));
+        Assert.Equal(1, login.ProgramLogin(new object[] { "PRG01", 1 }, out dataOut, out error));
         Assert.NotEmpty(error);
         Assert.Equal("No program was given to log in",
             Assert.Throws<COMException>(() => refused.AS_GetRecords("Lost", -1, out recsOut, 0, "", ref parameters, ref ownerData)).Message);
