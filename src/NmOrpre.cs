@@ -177,18 +177,9 @@ namespace KNmOrpreBD
             }
             catch (TimeoutException exp)
             {
-                // A timeout is treated like a lost session: reconnect, then retry once.
-                InicializaServer();
-                object res1 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (res1 == null)
-                {
-                    return DBNull.Value;
-                }
-                else
-                {
-                    return res1;
-                }
+                // A timeout is not retried, because the server may already have applied the
+                // delta. The caller gets the exception type followed by the inactivity message.
+                throw new System.Runtime.InteropServices.COMException(exp.GetType().FullName + Message);
             }
             catch (Exception exp)
             {
@@ -716,7 +707,7 @@ namespace KNmOrpreBD
             int result;
             try
             {
-                 // pDataIN must be an object[]. The cast is repeated in each retry branch because
+                 // pDataIN must be an object[]. The cast is repeated in the retry branch because
                  // the value from the try block is not used there.
                  _pDataIN = (object[])pDataIN;
                  result = com.EjecutarSQL(_pDataIN, out pDataOUT2, out pStError);
@@ -729,9 +720,7 @@ namespace KNmOrpreBD
             }
             catch (CommunicationException exp)
             {
-                // Connection loss and timeout both reconnect and run the statement once more. If
-                // the first attempt reached the server before failing, the statement may run
-                // twice.
+                // Connection loss reconnects and runs the statement once more.
                 InicializaServer();
                  _pDataIN = (object[])pDataIN;
                  result = com.EjecutarSQL(_pDataIN, out pDataOUT2, out pStError);
@@ -741,12 +730,9 @@ namespace KNmOrpreBD
             }
             catch (TimeoutException exp)
             {
-                InicializaServer();
-                 _pDataIN = (object[])pDataIN;
-                 result = com.EjecutarSQL(_pDataIN, out pDataOUT2, out pStError);
-                pDataOUT = pDataOUT2;
-
-                return result;
+                // A timeout is not retried, because the server may already have run the
+                // statement.
+                throw new System.Runtime.InteropServices.COMException(exp.GetType().FullName + "  " + Message);
             }
             catch (Exception exp)
             {

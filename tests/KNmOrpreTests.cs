@@ -201,16 +201,17 @@ public class KNmOrpreTests : IDisposable
     public void LostSession_IsReplayedOnlyByTheMethodsThatReconnect()
     {
         KNmOrpre records = WithRecords("Lost", "kept");
-        KNmOrpre sql = Connect(), date = Connect(), generic = Connect(), login = Connect(), execute = Connect();
+        KNmOrpre sql = Connect(), updates = Connect(), date = Connect(), generic = Connect(), login = Connect(), execute = Connect();
         KNmOrpre refused = Connect("");
         host.Close();
         host = KNmOrpreService.Open(port);
 
-        int recsOut;
+        int recsOut, errorCount;
         object parameters = DBNull.Value, dataOut;
         string error;
         Assert.Equal("kept", records.AS_GetRecords("Lost", -1, out recsOut, 0, "", ref parameters, ref ownerData));
-        Assert.Equal(0, sql.EjecutarSQL(new object[] { "delete t" }, out dataOut, out error));
+        Assert.EndsWith(Inactivity, Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "delete t" }, out dataOut, out error)).Message);
+        Assert.EndsWith(Inactivity, Assert.Throws<COMException>(() => updates.AS_ApplyUpdates("Lost", "again", 0, out errorCount, ref ownerData)).Message);
         Assert.EndsWith(Inactivity, Assert.Throws<COMException>(() => date.BuscarFechaServidor()).Message);
         Assert.EndsWith(Inactivity, Assert.Throws<COMException>(() => generic.Generic(new object[] { "Lost" }, out dataOut)).Message);
         Assert.Equal(1, login.ProgramLogin(new object[] { "PRG01", 1 }, out dataOut, out error));
