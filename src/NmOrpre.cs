@@ -64,6 +64,7 @@ namespace KNmOrpreBD
         private string g_Txterror;
         private string g_valueA;
         private string g_valueB;
+        private object g_empresa;
         #endregion
         /// <summary>
         /// This text is returned to the COM caller when a call fails through inactivity or a lost
@@ -77,7 +78,7 @@ namespace KNmOrpreBD
         {
         }
         /// <summary>
-        /// Inicializa el servidor ejecuta los 2 metodos que inicilaizan la variable que contiene la conección a base de datos.
+        /// Inicializa el servidor ejecuta los 2 metodos que inicilaizan la variable que contiene la conección a base de datos, y asigna de nuevo la empresa.
         /// </summary>
         private void InicializaServer()
         {
@@ -90,6 +91,11 @@ namespace KNmOrpreBD
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
+            }
+            // The company of the lost session is assigned to the new one too.
+            if (g_empresa != null)
+            {
+                AsignaEmpresa(g_empresa);
             }
         }
         /// <summary>
@@ -677,6 +683,7 @@ namespace KNmOrpreBD
                 // The company is assigned to the current server session.
                 object[] _pDataA = (object[])pDataIN;
                 com.AsignaEmpresa(_pDataA);
+                g_empresa = pDataIN;
             }
             catch (FaultException exp)
             {

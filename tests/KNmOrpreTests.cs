@@ -201,15 +201,18 @@ public class KNmOrpreTests : IDisposable
     public void LostSession_IsReplayedOnlyByTheMethodsThatReconnect()
     {
         KNmOrpre records = WithRecords("Lost", "kept");
+        records.AsignaEmpresa(new object[] { "EMP" });
         KNmOrpre sql = Connect(), updates = Connect(), date = Connect(), generic = Connect(), login = Connect(), execute = Connect();
         KNmOrpre refused = Connect("");
         host.Close();
         host = KNmOrpreService.Open(port);
 
         int recsOut, errorCount;
-        object parameters = DBNull.Value, dataOut;
+        object parameters = DBNull.Value, dataOut, paths;
         string error;
         Assert.Equal("kept", records.AS_GetRecords("Lost", -1, out recsOut, 0, "", ref parameters, ref ownerData));
+        records.BuscarPathProgramaArreglo(new object[] { "EXE01" }, "", "", "", out paths);
+        Assert.Equal(new object[] { "EMP/EXE01.exe" }, paths);
         Assert.EndsWith(Inactivity, Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "delete t" }, out dataOut, out error)).Message);
         Assert.EndsWith(Inactivity, Assert.Throws<COMException>(() => updates.AS_ApplyUpdates("Lost", "again", 0, out errorCount, ref ownerData)).Message);
         Assert.EndsWith(Inactivity, Assert.Throws<COMException>(() => date.BuscarFechaServidor()).Message);
