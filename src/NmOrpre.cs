@@ -107,6 +107,11 @@ namespace KNmOrpreBD
             g_valueB = valueB;
             // Only the channel is kept; the wrapper object is not stored. The arguments are saved
             // before the channel is built, so a later reconnect uses the same endpoint values.
+            // A channel being replaced is aborted, so that it does not stay open.
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<IKNmOrpreWCF>(valueA, valueB).Channel;
         }
         private void OnChannelFaulted(object sender, EventArgs e)
