@@ -170,7 +170,7 @@ namespace KNmOrpreBD
             {
                 throw new System.Runtime.InteropServices.COMException(exp.Message);
             }
-            catch (CommunicationException exp)
+            catch (CommunicationException)
             {
                 // A dropped connection is retried exactly once on a new session. If the retry also
                 // fails, the exception leaves this method unwrapped.
@@ -245,7 +245,7 @@ namespace KNmOrpreBD
             {
                 throw new System.Runtime.InteropServices.COMException(exp.Message);
             }
-            catch (CommunicationException exp)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 // The retry reuses o, which may already hold values the first call wrote back.
@@ -253,7 +253,7 @@ namespace KNmOrpreBD
                 Params = "";
                 return res1;
             }
-            catch (TimeoutException exp)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object res1 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref o, ref OwnerData);
@@ -296,7 +296,7 @@ namespace KNmOrpreBD
             {
                 throw new System.Runtime.InteropServices.COMException(exp.Message);
             }
-            catch (CommunicationException exp)
+            catch (CommunicationException)
             {
                 // Only connection loss is retried here. A timeout is reported with the inactivity
                 // message instead.
@@ -328,7 +328,7 @@ namespace KNmOrpreBD
             {
                 throw new System.Runtime.InteropServices.COMException(exp.Message);
             }
-            catch (CommunicationException exp)
+            catch (CommunicationException)
             {
                 // The call is retried once after re-establishing the session.
                 InicializaServer();
@@ -360,7 +360,7 @@ namespace KNmOrpreBD
             {
                 throw new System.Runtime.InteropServices.COMException(exp.Message);
             }
-            catch (CommunicationException exp)
+            catch (CommunicationException)
             {
                 // OwnerData is passed by ref to the retry as well, so any value written by the
                 // first call is carried into the second.
@@ -395,7 +395,7 @@ namespace KNmOrpreBD
             {
                 throw new System.Runtime.InteropServices.COMException(exp.Message);
             }
-            catch (CommunicationException exp)
+            catch (CommunicationException)
             {
                 // The call is retried once after re-establishing the session.
                 InicializaServer();
@@ -730,7 +730,7 @@ namespace KNmOrpreBD
             {
                 throw new System.Runtime.InteropServices.COMException(exp.Message);
             }
-            catch (CommunicationException exp)
+            catch (CommunicationException)
             {
                 // Connection loss reconnects and runs the statement once more.
                 InicializaServer();
