@@ -62,8 +62,8 @@ namespace KNmOrpreBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_server;
+        private string g_port;
         private object g_empresa;
         #endregion
         /// <summary>
@@ -85,7 +85,7 @@ namespace KNmOrpreBD
             // A new channel is created first because the contract requires a session, so the
             // faulted channel cannot be reused. Login then runs on the new session with the stored
             // arguments.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_port);
             // A result of 1 means the server rejected the replayed login. The retry is abandoned
             // and the server's error text is surfaced.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -101,10 +101,12 @@ namespace KNmOrpreBD
         /// <summary>
         /// Creacion del objeto que contrendrá el despliegue de la conección al servidor.
         /// </summary>
+        /// <param name="valueA">Nombre o dirección del servidor.</param>
+        /// <param name="valueB">Puerto del servidor.</param>
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = valueA;
+            g_port = valueB;
             // Only the channel is kept; the wrapper object is not stored. The arguments are saved
             // before the channel is built, so a later reconnect uses the same endpoint values.
             // A channel being replaced is aborted, so that it does not stay open.
