@@ -226,14 +226,14 @@ namespace KNmOrpreBD
             object[] o;
             // The contract requires object[]. An array is passed through as it is, and any other
             // value is wrapped, so 5 becomes { 5 }.
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
             {
                 o = (object[])Params;
             }
             else
             {
                 o = new object[1];
-                o.SetValue(Params, 0);
+                o[0] = Params;
             }
             try
             {
@@ -660,8 +660,7 @@ namespace KNmOrpreBD
             {
                 // pDataIN must be an object[].
                 object[] _pDataA = (object[])pDataIN;
-                Int32 res = com.GenerarRMT(_pDataA);
-                return res;
+                return com.GenerarRMT(_pDataA);
             }
             catch (FaultException exp)
             {
